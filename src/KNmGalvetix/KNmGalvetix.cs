@@ -275,7 +275,7 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
 
 
             }
@@ -283,7 +283,7 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

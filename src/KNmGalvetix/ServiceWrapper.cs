@@ -10,7 +10,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string valueA, string valueB)
         {
-            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
             EndpointAddress direccion = new EndpointAddress("net.tcp://" + valueA + "/" + valueB);
             Channel = new ChannelFactory<T>(binding, direccion).CreateChannel();
         }

@@ -22,7 +22,7 @@ namespace KactusServer
         public static ServiceHost Abrir(int puerto)
         {
             ServiceHost host = new ServiceHost(typeof(ServidorKactus));
-            host.AddServiceEndpoint(typeof(IGalvetixService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KNmGalvetix");
+            host.AddServiceEndpoint(typeof(IGalvetixService), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + puerto + "/KNmGalvetix");
             host.Open();
             return host;
         }

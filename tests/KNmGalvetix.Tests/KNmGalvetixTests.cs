@@ -195,6 +195,7 @@ namespace KNmGalvetixBD.Tests
             ServiceHost host = ServidorKactus.Abrir(18524);
             KNmGalvetix conectado = Conectar(18524);
             KNmGalvetix rechazado = Conectar(18524, "mala");
+            KNmGalvetix caido = Conectar(18524);
             host.Abort();
             host = ServidorKactus.Abrir(18524);
             try
@@ -204,6 +205,7 @@ namespace KNmGalvetixBD.Tests
                 string error;
                 COMException ex = Assert.Throws<COMException>(() => rechazado.EjecutarSQL(new object[] { "select 1" }, out datosSalida, out error));
                 Assert.Equal("Usuario o clave no válidos", ex.Message);
+                Assert.Equal(1, caido.ProgramLogin(new object[] { "admin", "admin123" }, out datosSalida, out error));
             }
             finally
             {
