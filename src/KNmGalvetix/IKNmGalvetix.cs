@@ -8,7 +8,7 @@ namespace KNmGalvetixBD
     [Guid("87BE0F24-F80D-4B03-8D35-291FEF822A15")]
     public interface IKNmGalvetix
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string servicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

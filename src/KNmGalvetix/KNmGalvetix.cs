@@ -20,8 +20,8 @@ namespace KNmGalvetixBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
 
         public KNmGalvetix()
         {
@@ -30,7 +30,7 @@ namespace KNmGalvetixBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -499,12 +499,12 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_servicio = servicio;
 
-            com = new ServiceWrapper<KNmGalvetixBD.ServiceReference.IGalvetixService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmGalvetixBD.ServiceReference.IGalvetixService>(servidor, servicio).Channel;
 
         }
 

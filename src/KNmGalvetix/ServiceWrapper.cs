@@ -8,10 +8,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string servicio)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.Transport);
-            EndpointAddress direccion = new EndpointAddress("net.tcp://" + valueA + "/" + valueB);
+            EndpointAddress direccion = new EndpointAddress("net.tcp://" + servidor + "/" + servicio);
             Channel = new ChannelFactory<T>(binding, direccion).CreateChannel();
         }
     }
