@@ -259,11 +259,10 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
             try
             {
                 g_data_in = p_data_in;
-                object[] arrayTemporal = (object[])p_data_in;
                 object[] arrayTemporalSalida;
-                int var_int = com.ProgramLogin(arrayTemporal, out arrayTemporalSalida, out p_txtError);
+                int retorno = com.ProgramLogin((object[])p_data_in, out arrayTemporalSalida, out p_txtError);
                 p_data_out = arrayTemporalSalida;
-                return var_int;
+                return retorno;
             }
 
 
@@ -307,9 +306,9 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
             try
             {
                 object[] arrayTemporalSalida;
-                int var_int = com.Generic(arrayTemporal, out arrayTemporalSalida);
+                int retorno = com.Generic(arrayTemporal, out arrayTemporalSalida);
                 pDataOUT = arrayTemporalSalida;
-                return var_int;
+                return retorno;
             }
 
             catch (FaultException ex)
@@ -382,9 +381,8 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
         {
             try
             {
-                Object[] arrayTemporal = (object[])pArrPrograma;
                 object[] arrayTemporalSalida;
-                com.BuscarPathProgramaArreglo(arrayTemporal, pStParams, pStTipUsua, pStCodUsua, out arrayTemporalSalida);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrayTemporalSalida);
                 pDataOUT = arrayTemporalSalida;
             }
             catch (FaultException ex)
@@ -409,9 +407,7 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
         {
             try
             {
-                Object[] arrayTemporal = (object[])pDataIN;
-                int var_int = com.GenerarRMT(arrayTemporal);
-                return var_int;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -435,8 +431,7 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
         {
             try
             {
-                Object[] arrayTemporal = (object[])pDataIN;
-                com.AsignaEmpresa(arrayTemporal);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -458,14 +453,12 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] arrayTemporal;
             int retorno;
             object[] arrayTemporalSalida;
 
             try
             {
-                arrayTemporal = (object[])pDataIN;
-                retorno = com.EjecutarSQL(arrayTemporal, out arrayTemporalSalida, out pStError);
+                retorno = com.EjecutarSQL((object[])pDataIN, out arrayTemporalSalida, out pStError);
                 pDataOUT = arrayTemporalSalida;
                 return retorno;
             }
@@ -477,21 +470,17 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
             {
                 InicializaServer();
 
-                object[] arrayTemporal1 = (object[])pDataIN;
-
-                int retorno1 = com.EjecutarSQL(arrayTemporal1, out arrayTemporalSalida, out pStError);
+                retorno = com.EjecutarSQL((object[])pDataIN, out arrayTemporalSalida, out pStError);
                 pDataOUT = arrayTemporalSalida;
-                return retorno1;
+                return retorno;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
 
-                object[] arrayTemporal1 = (object[])pDataIN;
-
-                int retorno1 = com.EjecutarSQL(arrayTemporal1, out arrayTemporalSalida, out pStError);
+                retorno = com.EjecutarSQL((object[])pDataIN, out arrayTemporalSalida, out pStError);
                 pDataOUT = arrayTemporalSalida;
-                return retorno1;
+                return retorno;
             }
             catch (Exception ex)
             {
