@@ -14,7 +14,7 @@ namespace KNmGalvetixBD
     [ProgId("KNmGalvetixBD.KNmGalvetix")]
     public class KNmGalvetix : IKNmGalvetix, Midas.IAppServer, IDisposable
     {
-        private ServiceReference.IGalvetixService com;
+        private IGalvetixService com;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         private object g_data_in;
@@ -86,7 +86,7 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
             object[] arrParams;
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 arrParams = (object[])Params;
             else
             {
@@ -493,7 +493,7 @@ string ProviderName, int Count, out int RecsOut, int Options, string CommandText
             g_servidor = servidor;
             g_servicio = servicio;
 
-            com = new ServiceWrapper<KNmGalvetixBD.ServiceReference.IGalvetixService>(servidor, servicio).Channel;
+            com = new ServiceWrapper<IGalvetixService>(servidor, servicio).Channel;
 
         }
 
