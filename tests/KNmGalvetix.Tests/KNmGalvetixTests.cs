@@ -9,23 +9,17 @@ using Xunit;
 
 namespace KNmGalvetixBD.Tests
 {
-    public class ServidorFixture : IDisposable
+    public class KNmGalvetixTests : IDisposable
     {
-        public readonly ServiceHost Host = ServidorKactus.Abrir(18523);
-
-        public void Dispose()
-        {
-            Host.Abort();
-        }
-    }
-
-    public class KNmGalvetixTests : IClassFixture<ServidorFixture>, IDisposable
-    {
+        // Un servidor por prueba: el net.tcp de Mono pierde a veces la conexión que llega
+        // mientras retira una sesión cerrada, y ese cliente espera sin fin.
+        readonly ServiceHost host = ServidorKactus.Abrir(18523);
         readonly KNmGalvetix galvetix = Conectar();
 
         public void Dispose()
         {
             galvetix.Dispose();
+            host.Abort();
         }
 
         static KNmGalvetix Conectar(int puerto = 18523, string clave = "admin123")
