@@ -186,12 +186,12 @@ namespace KNmGalvetixBD.Tests
         [Fact]
         public void SesionCaida_SeConectaEIniciaSesionOtraVez()
         {
-            ServiceHost host = ServidorKactus.Abrir(18524);
+            ServiceHost servidor = ServidorKactus.Abrir(18524);
             KNmGalvetix conectado = Conectar(18524);
             KNmGalvetix rechazado = Conectar(18524, "mala");
             KNmGalvetix caido = Conectar(18524);
-            host.Abort();
-            host = ServidorKactus.Abrir(18524);
+            servidor.Abort();
+            servidor = ServidorKactus.Abrir(18524);
             try
             {
                 Assert.Equal(2L, Consultar(conectado, "select count(*) from programas").Rows[0][0]);
@@ -203,7 +203,7 @@ namespace KNmGalvetixBD.Tests
             }
             finally
             {
-                host.Abort();
+                servidor.Abort();
             }
         }
     }
